@@ -97,9 +97,7 @@ namespace SpaceInvaders
             // the top.
             if (shot == null || !shot.tirOn)
             {
-                // The stored X is offset by -4 and Draw adds 4 back, so the bar appears in the
-                // ship's column.
-                shot = new Shot(ship.X - 4, ship.Y);
+                shot = new Shot(ship.X, ship.Y);
                 shot.tirOn = true;
             }
         }
@@ -173,7 +171,7 @@ namespace SpaceInvaders
 
             if (shot != null && shot.tirOn)
             {
-                Console.SetCursorPosition(shot.X + 4, shot.Y);
+                Console.SetCursorPosition(shot.X, shot.Y);
                 Console.Write("|");
                 System.Threading.Thread.Sleep(0);
             }
