@@ -21,14 +21,14 @@ namespace SpaceInvaders
             Console.CursorVisible = false;
             bool gameover = false;
 
-            while (gameover == false)
+            while (gameover == false && enemies.Count > 0)
             {
                 UpdateGame();
                 Draw();
                 // Each frame lasts at least 80 ms.
                 System.Threading.Thread.Sleep(80);
-                // The game ends as soon as any enemy reaches the ship's row. This is checked after
-                // Draw, so that frame is still shown.
+                // The game ends as soon as any enemy reaches the ship's row, or once no enemy is
+                // left. This is checked after Draw, so that frame is still shown.
                 foreach (var ennemis in enemies)
                 {
                     if (ship.Y == ennemis.Y)

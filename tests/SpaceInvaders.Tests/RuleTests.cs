@@ -44,20 +44,30 @@ namespace SpaceInvaders.Tests
         }
 
         [Fact]
-        public void ShotRemovesTheEnemyInTheShipsColumn()
+        public void ShotRemovesTheEnemyInTheShipsColumnAndTheLastHitEndsTheGame()
         {
             Enemy above = new Enemy(18, 5);
             List<Enemy> enemies = new List<Enemy> { new Enemy(14, 5), above };
-            game game = new game(enemies, new Ship(18, 10));
+            Ship ship = new Ship(18, 10);
+            game game = new game(enemies, ship);
 
+            FireUpTo(game, 5);
+            Assert.Equal(1000, game.score);
+            Assert.DoesNotContain(above, enemies);
+
+            ship.X = 14;
+            FireUpTo(game, 5);
+            Assert.Empty(enemies);
+            Assert.True(Task.Run(game.StartGame).Wait(5000), "the game goes on with no enemy left");
+        }
+
+        private static void FireUpTo(game game, int row)
+        {
             Call(game, "InitiateProjectile");
-            for (int row = 9; row >= 5; row--)
+            for (int shotRow = 9; shotRow >= row; shotRow--)
             {
                 Call(game, "UpdateShot");
             }
-
-            Assert.Equal(1000, game.score);
-            Assert.DoesNotContain(above, enemies);
         }
 
         private static void Call(game game, string method)
