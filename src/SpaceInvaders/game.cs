@@ -29,9 +29,9 @@ namespace SpaceInvaders
                 System.Threading.Thread.Sleep(80);
                 // The game ends as soon as any enemy reaches the ship's row, or once no enemy is
                 // left. This is checked after Draw, so that frame is still shown.
-                foreach (var ennemis in enemies)
+                foreach (var enemy in enemies)
                 {
-                    if (ship.Y == ennemis.Y)
+                    if (ship.Y == enemy.Y)
                     {
                         gameover = true;
                         break;
@@ -113,17 +113,17 @@ namespace SpaceInvaders
                     shot.tirOn = false;
                 }
 
-                foreach (Enemy ennemis in enemies)
+                foreach (Enemy enemy in enemies)
                 {
                     // Together the two X tests mean shot.X == enemy.X.
-                    if (shot.Y == ennemis.Y && shot.X >= ennemis.X && !(shot.X > ennemis.X))
+                    if (shot.Y == enemy.Y && shot.X >= enemy.X && !(shot.X > enemy.X))
                     {
                         // 1000 per enemy, so 33 enemies give at most 33,000.
                         score += 1000;
                         shot.tirOn = false;
                         // The break is required: removing from the list and then continuing the
                         // foreach would throw.
-                        enemies.Remove(ennemis);
+                        enemies.Remove(enemy);
                         break;
                     }
                 }
@@ -150,9 +150,9 @@ namespace SpaceInvaders
                     {
                         var isEnemy = false;
 
-                        foreach (var ennemis in enemies)
+                        foreach (var enemy in enemies)
                         {
-                            if (j == ennemis.X && i == ennemis.Y)
+                            if (j == enemy.X && i == enemy.Y)
                             {
                                 Console.ForegroundColor = ConsoleColor.DarkRed;
                                 Console.Write("■");
