@@ -115,8 +115,7 @@ namespace SpaceInvaders
 
                 foreach (Enemy enemy in enemies)
                 {
-                    // Together the two X tests mean shot.X == enemy.X.
-                    if (shot.Y == enemy.Y && shot.X >= enemy.X && !(shot.X > enemy.X))
+                    if (shot.Y == enemy.Y && shot.X == enemy.X)
                     {
                         // 1000 per enemy, so 33 enemies give at most 33,000.
                         score += 1000;
