@@ -112,10 +112,7 @@ namespace SpaceInvaders
 
                     foreach (var entry in top5Entries)
                     {
-                        string playerName = entry.playerName;
-                        int score = entry.score;
-
-                        Console.WriteLine($"{playerName}: {score}");
+                        Console.WriteLine($"{entry.playerName}: {entry.score}");
                     }
 
                     Console.WriteLine("\nAppuyez sur une touche pour retourner au menu");
@@ -247,10 +244,9 @@ namespace SpaceInvaders
 
             game game = new game(ennemis, vaisseau);
             game.StartGame();
-            int jeuScore = game.score;
 
             DatabaseConnection db = new DatabaseConnection();
-            db.SaveScore(playerName, jeuScore);
+            db.SaveScore(playerName, game.score);
 
         }
 
