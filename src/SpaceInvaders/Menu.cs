@@ -221,7 +221,6 @@ namespace SpaceInvaders
             Console.Clear();
             Console.BackgroundColor = ConsoleColor.White;
 
-            Enemy ennemi = new Enemy(18, 0);
             // The ship is on row 10, so the game ends when any enemy descends to row 10.
             Ship vaisseau = new Ship(18, 10);
             List<Enemy> ennemis = new List<Enemy>();
